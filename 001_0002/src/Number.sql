@@ -1,0 +1,1 @@
+CREATE TABLE Number (IDNumber INTEGER PRIMARY KEY, Digit INT);
