@@ -1,6 +1,6 @@
 namespace _0002
 {
-    public partial class Book
+    public class Book
     {
         public int Id { get; set; }
         public string Name { get; set; }
