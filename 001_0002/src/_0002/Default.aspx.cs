@@ -1,24 +1,24 @@
 using System;
+using System.Linq;
 
 namespace _0002
 {
     public partial class Default : System.Web.UI.Page
     {
-        /// <summary>
-        /// Runs on every request, postbacks included, so each load inserts the same five rows again
-        /// and the table keeps growing.
-        /// </summary>
         protected void Page_Load(object sender, EventArgs e)
         {
             zzzModelContainer context = new zzzModelContainer();
 
-            context.BookSet.Add(new Book { Name = "Мертвые души", Amount = 5, Price = 10.25M });
-            context.BookSet.Add(new Book { Name = "Дубровский", Amount = 10, Price = 12.45M });
-            context.BookSet.Add(new Book { Name = "Вечера на хутрое", Amount = 15, Price = 13.85M });
-            context.BookSet.Add(new Book { Name = "Мцыри", Amount = 20, Price = 18.15M });
-            context.BookSet.Add(new Book { Name = "Онегин", Amount = 25, Price = 21.70M });
+            if (context.BookSet.Count() == 0)
+            {
+                context.BookSet.Add(new Book { Name = "Мертвые души", Amount = 5, Price = 10.25M });
+                context.BookSet.Add(new Book { Name = "Дубровский", Amount = 10, Price = 12.45M });
+                context.BookSet.Add(new Book { Name = "Вечера на хутрое", Amount = 15, Price = 13.85M });
+                context.BookSet.Add(new Book { Name = "Мцыри", Amount = 20, Price = 18.15M });
+                context.BookSet.Add(new Book { Name = "Онегин", Amount = 25, Price = 21.70M });
 
-            context.SaveChanges();
+                context.SaveChanges();
+            }
 
             // Enumerating the set queries the database, so this and the next loop each make their
             // own round trip and list every stored row.
@@ -31,6 +31,8 @@ namespace _0002
             {
                 Label2.Text = Label2.Text + val.Name + " " + val.Amount + " " + Convert.ToString(string.Format("{0:f2}", val.Price)) + "<br />";
             }
+
+            context.Dispose();
         }
     }
 }
