@@ -24,12 +24,12 @@ namespace _0002
             // own round trip and list every stored row.
             foreach (Book val in context.BookSet)
             {
-                Label1.Text = Label1.Text + val.Name + " " + val.Amount + " " + Convert.ToString(string.Format("{0:f2}", val.Price)) + "<br />";
+                Label1.Text = Label1.Text + val.Name + " " + val.Amount + " " + string.Format("{0:f2}", val.Price) + "<br />";
             }
 
             foreach (Book val in context.BookSet)
             {
-                Label2.Text = Label2.Text + val.Name + " " + val.Amount + " " + Convert.ToString(string.Format("{0:f2}", val.Price)) + "<br />";
+                Label2.Text = Label2.Text + val.Name + " " + val.Amount + " " + string.Format("{0:f2}", val.Price) + "<br />";
             }
 
             context.Dispose();
